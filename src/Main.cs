@@ -157,6 +157,7 @@ namespace Chromem
 
         private void closeMnuitem_Click(object sender, EventArgs e)
         {
+            tray.Dispose();
             this.Dispose();
         }
 
