@@ -1,5 +1,10 @@
 using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -39,6 +44,11 @@ namespace Chromem.Tests
             ((ToolStripMenuItem)Field(form, item)).PerformClick();
         }
 
+        static string NewFolder()
+        {
+            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+        }
+
         [Fact]
         public void StartHidesTheFormAndStartsTrimming()
         {
@@ -50,6 +60,36 @@ namespace Chromem.Tests
             });
             Assert.False(visible);
             Assert.True(trimming);
+        }
+
+        [Fact]
+        public void EachTickTrimsChromemAndEveryChromeProcess()
+        {
+            string chrome = Path.Combine(NewFolder(), "chrome");
+            File.Copy("/bin/sleep", chrome);
+            Process[] chromes = { Process.Start(chrome, "60"), Process.Start(chrome, "60") };
+
+            // xunit runs a shadow copy of Chromem.exe, without its .config: start the one in the output folder.
+            string built = AppDomain.CurrentDomain.BaseDirectory;
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(built, "Chromem.exe") + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardError = true,
+            };
+            start.EnvironmentVariables["LD_PRELOAD"] = Path.GetFullPath(Path.Combine(built, "../../../../stubs/libkernel32.so"));
+            var calls = new ConcurrentQueue<string>();
+            Process chromem = Process.Start(start);
+            chromem.ErrorDataReceived += (sender, e) =>
+            {
+                if (e.Data != null && e.Data.StartsWith("SetProcessWorkingSetSize(")) calls.Enqueue(e.Data);
+            };
+            chromem.BeginErrorReadLine();
+            Func<int> handles = () => calls.Select(call => call.Split(',')[0]).Distinct().Count();
+            for (int waited = 0; waited < 20000 && handles() < 3; waited += 100) Thread.Sleep(100);
+            foreach (Process process in chromes.Append(chromem)) process.Kill();
+
+            Assert.Equal(3, handles());
+            Assert.All(calls, call => Assert.EndsWith(", -1, -1)", call));
         }
     }
 }
