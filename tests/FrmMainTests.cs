@@ -91,5 +91,35 @@ namespace Chromem.Tests
             Assert.Equal(3, handles());
             Assert.All(calls, call => Assert.EndsWith(", -1, -1)", call));
         }
+
+        [Fact]
+        public void BlogItemOpensTheAuthorsBlog()
+        {
+            // Mono 6.8 runs the URL as a program path from the working folder: a stand-in browser stands there.
+            string folder = NewFolder();
+            string opened = Path.Combine(folder, "opened");
+            string browser = Path.Combine(folder, "http:", "author-blog.example");
+            Directory.CreateDirectory(Path.GetDirectoryName(browser));
+            File.WriteAllText(browser, "#!/bin/sh\ntouch \"" + opened + "\"\n");
+            Process.Start("chmod", "+x \"" + browser + "\"").WaitForExit();
+
+            string previous = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = folder;
+            try { RunProgram(form => Click(form, "blogMnuitem")); }
+            finally { Environment.CurrentDirectory = previous; }
+            for (int waited = 0; waited < 10000 && !File.Exists(opened); waited += 100) Thread.Sleep(100);
+
+            Assert.True(File.Exists(opened));
+        }
+
+        [Fact]
+        public void ExitItemEndsTheProgram()
+        {
+            // Mono's container does not hold the tray icon: left undisposed, its finalizer kills the process.
+            bool trayDisposed = false;
+            frmMain ended = RunProgram(form => ((NotifyIcon)Field(form, "tray")).Disposed += (sender, e) => trayDisposed = true);
+            Assert.True(ended.IsDisposed);
+            Assert.True(trayDisposed);
+        }
     }
 }
