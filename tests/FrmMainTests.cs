@@ -68,6 +68,7 @@ namespace Chromem.Tests
             string chrome = Path.Combine(NewFolder(), "chrome");
             File.Copy("/bin/sleep", chrome);
             Process[] chromes = { Process.Start(chrome, "60"), Process.Start(chrome, "60") };
+            int expected = Process.GetProcessesByName("chrome").Length + 1;
 
             // xunit runs a shadow copy of Chromem.exe, without its .config: start the one in the output folder.
             string built = AppDomain.CurrentDomain.BaseDirectory;
@@ -85,10 +86,10 @@ namespace Chromem.Tests
             };
             chromem.BeginErrorReadLine();
             Func<int> handles = () => calls.Select(call => call.Split(',')[0]).Distinct().Count();
-            for (int waited = 0; waited < 20000 && handles() < 3; waited += 100) Thread.Sleep(100);
+            for (int waited = 0; waited < 20000 && handles() < expected; waited += 100) Thread.Sleep(100);
             foreach (Process process in chromes.Append(chromem)) process.Kill();
 
-            Assert.Equal(3, handles());
+            Assert.Equal(expected, handles());
             Assert.All(calls, call => Assert.EndsWith(", -1, -1)", call));
         }
 
