@@ -14,20 +14,20 @@ namespace Chromem
         }
 
         [DllImport("kernel32.dll")]
-        static extern bool SetProcessWorkingSetSize(IntPtr procHandle, int min, int max);  
+        static extern bool SetProcessWorkingSetSize(IntPtr procHandle, IntPtr min, IntPtr max);  
 
         private void tmrReduce_Tick(object sender, EventArgs e)
         {
             try
             {
-                SetProcessWorkingSetSize(Process.GetCurrentProcess().Handle, -1, -1);
+                SetProcessWorkingSetSize(Process.GetCurrentProcess().Handle, new IntPtr(-1), new IntPtr(-1));
 
                 Process[] processes;
                 processes = Process.GetProcessesByName("chrome");
                 for (int i = 0; i < processes.Length; i++)
                 {
                     Process proc = processes[i];
-                    SetProcessWorkingSetSize(proc.Handle, -1, -1);
+                    SetProcessWorkingSetSize(proc.Handle, new IntPtr(-1), new IntPtr(-1));
                 }
             }
             catch

@@ -5,8 +5,8 @@
 #include <stdint.h>
 #include <stdio.h>
 
-int SetProcessWorkingSetSize(intptr_t handle, int min, int max)
+int SetProcessWorkingSetSize(intptr_t handle, intptr_t min, intptr_t max)
 {
-    fprintf(stderr, "SetProcessWorkingSetSize(%ld, %d, %d)\n", (long)handle, min, max);
+    fprintf(stderr, "SetProcessWorkingSetSize(%ld, %ld, %ld)\n", (long)handle, (long)min, (long)max);
     return 1;
 }
