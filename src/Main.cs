@@ -22,12 +22,10 @@ namespace Chromem
             {
                 SetProcessWorkingSetSize(Process.GetCurrentProcess().Handle, new IntPtr(-1), new IntPtr(-1));
 
-                Process[] processes;
-                processes = Process.GetProcessesByName("chrome");
+                Process[] processes = Process.GetProcessesByName("chrome");
                 for (int i = 0; i < processes.Length; i++)
                 {
-                    Process proc = processes[i];
-                    SetProcessWorkingSetSize(proc.Handle, new IntPtr(-1), new IntPtr(-1));
+                    SetProcessWorkingSetSize(processes[i].Handle, new IntPtr(-1), new IntPtr(-1));
                 }
             }
             catch
